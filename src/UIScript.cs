@@ -18,6 +18,8 @@ public class UIScript : MonoBehaviour
 
     public void SetScores(string bestScore, string currentScore)
     {
+        this.bestScore.text = bestScore;
+        this.currentScore.text = currentScore;
     }
 
     public void QuitGame()
