@@ -204,7 +204,7 @@ public class PlayerCharacterController : MonoBehaviour
     {
         
         isGrounded = Physics2D.OverlapCircle(groundCheck.position, groundCheckRadius, groundLayer);
-        if (isGrounded && !canLand)
+        if (isGrounded && checkCoyoteTime)
         {
             OnLand();
         }
