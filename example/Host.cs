@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Dan.Demo;
 using TMPro;
 using UnityEngine;
@@ -183,15 +182,16 @@ public static class Host
 
     static float Number(string word) => float.Parse(word);
 
-    static float Alpha(string child) => guard.transform.children.First(c => c.gameObject.name == child).GetComponent<SpriteRenderer>().color.a;
+    static float Alpha(GameObject mark) => mark.GetComponent<SpriteRenderer>().color.a;
 
     /// <summary>One line of what a player would see.</summary>
     public static string Status()
     {
         Vector3 p = player.transform.position, g = guard.transform.position;
+        var e = guard.GetComponent<EnemyAIScript>();
         return $"t={Time.time:0.00} player=({p.x:0.00},{p.y:0.00}) facing={(player.transform.localScale.x > 0 ? "right" : "left")} layer={player.layer} sprite={(player.GetComponent<SpriteRenderer>().enabled ? "on" : "off")}"
-            + $" prompt={(prompt.GetComponent<TMP_Text>().enabled ? "on" : "off")} guard=({g.x:0.00},{g.y:0.00}) question={Alpha("QuestionMark"):0.00} exclamation={Alpha("ExclamationPoint"):0.00}"
-            + $" building={building.GetComponent<SpriteRenderer>().color.a:0.00} food={GameObject.FindGameObjectsWithTag("Food").Length}"
+            + $" prompt={(prompt.GetComponent<TMP_Text>().enabled ? "on" : "off")} guard=({g.x:0.00},{g.y:0.00}) question={Alpha(e.questionMark):0.00} exclamation={Alpha(e.exclamationPoint):0.00}"
+            + $" building={Alpha(building):0.00} food={GameObject.FindGameObjectsWithTag("Food").Length}"
             + $" timer=\"{scoreManager.GetComponentInChildren<TMP_Text>().text}\" best=\"{ui.GetComponent<UIScript>().bestScore.text}\" current=\"{ui.GetComponent<UIScript>().currentScore.text}\""
             + $" win={(ui.GetComponentInChildren<Animator>().parameters.ContainsKey("Win") ? "yes" : "no")} loads={loads} tutorial={(tutorial.activeInHierarchy ? "open" : "closed")}"
             + $" menu={menu.GetComponent<Image>().sprite.name} leaderboard=[{string.Join(",", LeaderboardShowcase.board)}]";

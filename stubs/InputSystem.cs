@@ -68,13 +68,16 @@ namespace UnityEngine.InputSystem
         /// <summary>The device: a button of the action goes down or up.</summary>
         public void Press(string actionName, bool down)
         {
-            foreach (InputAction a in actions.maps.SelectMany(m => m.actions).Where(a => a.name == actionName)) a.value = down;
+            Hold(actionName, down);
             InputAction action = currentActionMap.actions.FirstOrDefault(a => a.name == actionName);
             if (action != null && action.map.enabled && (down || action.reportsRelease)) gameObject.SendMessage("On" + actionName, new InputValue(down));
         }
 
         /// <summary>The device: a stick or keys set a value action, such as Move.</summary>
-        public void SetValue(string actionName, Vector2 value)
+        public void SetValue(string actionName, Vector2 value) => Hold(actionName, value);
+
+        /// <summary>The control bound to the action holds the value, in every map that has the action.</summary>
+        void Hold(string actionName, object value)
         {
             foreach (InputAction a in actions.maps.SelectMany(m => m.actions).Where(a => a.name == actionName)) a.value = value;
         }

@@ -61,6 +61,10 @@ namespace UnityEngine
         static bool OnMask(Collider2D c, int layerMask) => (layerMask & (1 << c.gameObject.layer)) != 0;
         static bool Excludes(Rigidbody2D body, Collider2D other) => body != null && OnMask(other, body.excludeLayers);
 
+        /// <summary>How far two boxes overlap on each axis; zero or less where they are apart.</summary>
+        static Vector2 Overlap(Collider2D a, Collider2D b) => new Vector2(
+            a.extents.x + b.extents.x - MathF.Abs(a.center.x - b.center.x), a.extents.y + b.extents.y - MathF.Abs(a.center.y - b.center.y));
+
         /// <summary>Moves the bodies, stops them at solid boxes without a body, then sends the contacts' messages.</summary>
         internal static void Step()
         {
@@ -73,17 +77,16 @@ namespace UnityEngine
                 if (box == null || box.isTrigger) continue;
                 foreach (Collider2D solid in colliders.Where(c => !c.isTrigger && c.body == null && !Excludes(body, c)))
                 {
-                    Vector2 d = box.center - solid.center;
-                    float overlapX = box.extents.x + solid.extents.x - MathF.Abs(d.x), overlapY = box.extents.y + solid.extents.y - MathF.Abs(d.y);
-                    if (overlapX <= 0 || overlapY <= 0) continue;
-                    if (overlapX < overlapY)
+                    Vector2 d = box.center - solid.center, overlap = Overlap(box, solid);
+                    if (overlap.x <= 0 || overlap.y <= 0) continue;
+                    if (overlap.x < overlap.y)
                     {
-                        body.transform.position += new Vector3(MathF.Sign(d.x) * overlapX, 0, 0);
+                        body.transform.position += new Vector3(MathF.Sign(d.x) * overlap.x, 0, 0);
                         body.velocity.x = 0;
                     }
                     else
                     {
-                        body.transform.position += new Vector3(0, MathF.Sign(d.y) * overlapY, 0);
+                        body.transform.position += new Vector3(0, MathF.Sign(d.y) * overlap.y, 0);
                         body.velocity.y = 0;
                     }
                 }
@@ -97,9 +100,9 @@ namespace UnityEngine
                     Collider2D a = colliders[i], b = colliders[j];
                     bool trigger = a.isTrigger || b.isTrigger;
                     float slack = trigger ? 0 : 0.01f;
+                    Vector2 overlap = Overlap(a, b);
                     if ((a.body == null && b.body == null) || Excludes(a.body, b) || Excludes(b.body, a)
-                        || MathF.Abs(a.center.x - b.center.x) >= a.extents.x + b.extents.x + slack
-                        || MathF.Abs(a.center.y - b.center.y) >= a.extents.y + b.extents.y + slack) continue;
+                        || overlap.x <= -slack || overlap.y <= -slack) continue;
                     now.Add((a, b));
                     if (touching.Contains((a, b))) continue;
                     if (trigger)
