@@ -106,7 +106,7 @@ public class EnemyAIScript : MonoBehaviour
     }
     /// <summary>
     /// Flies straight at the start point with no ground handling; the state ends within 0.5 units,
-    /// then patrol resumes at the old patrol index.
+    /// where the guard stops, then patrol resumes at the old patrol index.
     /// </summary>
     private void ReturnToStart()
     {
@@ -117,6 +117,7 @@ public class EnemyAIScript : MonoBehaviour
         if (Vector2.Distance(transform.position, startingPosition) < 0.5f)
         {
             isReturning = false;
+            rb.velocity = Vector2.zero;
         }
     }
 
@@ -124,15 +125,14 @@ public class EnemyAIScript : MonoBehaviour
     {
         if (!stopPatrol)
         {
-            // With zero or one patrol point the guard never moves on its own and keeps its last
-            // velocity.
+            // With zero or one patrol point the guard never moves on its own.
             if(patrolPoints.Count > 1)
             {
                 if (Vector2.Distance(transform.position, patrolPoints[currentPatrolPoint].position) < 0.5f)
                 {
-                    // The index advances at once while stopPatrol holds the guard for patrolDelay;
-                    // the velocity is not zeroed, so it drifts during the pause.
+                    // The index advances at once while stopPatrol holds the guard still for patrolDelay.
                     stopPatrol = true;
+                    rb.velocity = Vector2.zero;
                     StartCoroutine(PatrolDelay());
                     if (currentPatrolPoint == patrolPoints.Count - 1)
                     {

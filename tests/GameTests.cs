@@ -152,7 +152,7 @@ public class GameTests
     {
         float furthest = 0;
         Until(() => (furthest = Math.Max(furthest, Host.guard.transform.position.x)) > 0 && Guard.eyeTransform.right.x < 0);
-        Assert.InRange(furthest, 32, 33);
+        Assert.InRange(furthest, 30.5f, 31);
         Do("wait 1");
         Vector3[] cone = Host.guard.GetComponent<LineRenderer>().points;
         Assert.Equal(13, cone.Length);
@@ -205,6 +205,19 @@ public class GameTests
         Assert.True(Host.guard.transform.position.x < 23.5f);
         Until(() => Host.guard.transform.position.x > 29);
         Assert.Equal(1, Host.loads);
+    }
+
+    [Fact]
+    public void AGuardWithOnePatrolPointStaysAtItsPostAfterTheChase()
+    {
+        Guard.patrolPoints.RemoveAt(0);
+        Put(Host.player, 28, 0.5f);
+        Until(() => Alpha(Guard.exclamationPoint) == 1);
+        Put(Host.player, 0, 0.5f);
+        Until(() => Alpha(Guard.exclamationPoint) == 0);
+        Until(() => Host.guard.transform.position.x > 24.5f);
+        Do("wait 100");
+        Assert.InRange(Host.guard.transform.position.x, 24.5f, 25.5f);
     }
 
     [Fact]
