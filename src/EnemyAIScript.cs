@@ -275,13 +275,12 @@ public class EnemyAIScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Draws 13 points: the eye, then 12 rim points from -angle/2+step to +angle/2; with 45
-    /// degrees, step is 3.75, so the first rim edge sits at -18.75, not -22.5.
+    /// Draws 13 points: the eye, then 12 rim points from -angle/2 to +angle/2.
     /// </summary>
     private void DrawVisionCone()
     {
         int segmentCount = 12;
-        float angleStep = visionAngle / segmentCount;
+        float angleStep = visionAngle / (segmentCount - 1);
 
         visionConeRenderer.positionCount = segmentCount + 1;
 
@@ -291,7 +290,7 @@ public class EnemyAIScript : MonoBehaviour
 
         for (int i = 1; i <= segmentCount; i++)
         {
-            Vector3 rotation = Quaternion.AngleAxis(-visionAngle * 0.5f + (angleStep * i), Vector3.forward) * direction;
+            Vector3 rotation = Quaternion.AngleAxis(-visionAngle * 0.5f + (angleStep * (i - 1)), Vector3.forward) * direction;
             Vector3 point = eyeTransform.position + rotation * visionRadius;
 
             visionConeRenderer.SetPosition(i, point);
