@@ -119,7 +119,7 @@ public class PlayerCharacterController : MonoBehaviour
             float targetVelocityX = controls.actions["Move"].ReadValue<Vector2>().x * currentMoveSpeed;
             if (Mathf.Abs(targetVelocityX - rb.velocity.x) > 0.1f)
             {
-                float horizontalVelocity = Mathf.SmoothDamp(rb.velocity.x, targetVelocityX, ref timeToReachMaxVelocity, targetVelocityX > 0 ? accelerationTime : decelerationTime);
+                float horizontalVelocity = Mathf.SmoothDamp(rb.velocity.x, targetVelocityX, ref timeToReachMaxVelocity, Mathf.Abs(targetVelocityX) > 0 ? accelerationTime : decelerationTime);
                 rb.velocity = new Vector2(horizontalVelocity, rb.velocity.y);
             }
             else
