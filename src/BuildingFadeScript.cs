@@ -48,21 +48,19 @@ public class BuildingFadeScript : MonoBehaviour
         // Check if the player is between the two x-values
         if (playerCenterX >= insideTransform.position.x && playerCenterX <= outsideTransform.position.x && playerCenterY <= (insideTransform.position.y + yTolerance) && playerCenterY >= (insideTransform.position.y - yTolerance))
         {
-            float num1 = playerCenterX - insideTransform.position.x;
-            float num2 = outsideTransform.position.x - playerCenterX;
-            float total = num1 + num2;
+            float distanceFromInside = playerCenterX - insideTransform.position.x;
+            float distanceToOutside = outsideTransform.position.x - playerCenterX;
             // Example: inside x 0, outside x 4, player x 1 gives alpha 1/4 = 0.25.
-            float value = num1 / total;
-            spriteRenderer.color = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, value);
+            float alpha = distanceFromInside / (distanceFromInside + distanceToOutside);
+            spriteRenderer.color = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, alpha);
         }
         
         else if(playerCenterX <= insideTransform.position.x && playerCenterX >= outsideTransform.position.x && playerCenterY <= (insideTransform.position.y + yTolerance) && playerCenterY >= (insideTransform.position.y - yTolerance))
         {
-            float num1 = insideTransform.position.x - playerCenterX;
-            float num2 = playerCenterX - outsideTransform.position.x;
-            float total = num1 + num2;
-            float value = num1 / total;
-            spriteRenderer.color = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, value);
+            float distanceFromInside = insideTransform.position.x - playerCenterX;
+            float distanceToOutside = playerCenterX - outsideTransform.position.x;
+            float alpha = distanceFromInside / (distanceFromInside + distanceToOutside);
+            spriteRenderer.color = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, alpha);
         }
         
         else
