@@ -13,7 +13,7 @@ public class ScoreScript : MonoBehaviour
 
     int minutes;
     int seconds;
-    int milliseconds;
+    int hundredths;
     string currentScore;
     void Start()
     {
@@ -28,10 +28,9 @@ public class ScoreScript : MonoBehaviour
             float currentTime = Time.time - startTime;
             minutes = Mathf.FloorToInt(currentTime / 60f);
             seconds = Mathf.FloorToInt(currentTime % 60f);
-            // Gives hundredths, not milliseconds: 3.456 s gives 45, and it is stored as the
-            // milliseconds term of the score.
-            milliseconds = Mathf.FloorToInt((currentTime * 100) % 100);
-            currentScore = string.Format("{0:0}:{1:00}:{2:00}", minutes, seconds, milliseconds);
+            // 3.456 s gives 45, which is stored as the milliseconds term of the score.
+            hundredths = Mathf.FloorToInt((currentTime * 100) % 100);
+            currentScore = string.Format("{0:0}:{1:00}:{2:00}", minutes, seconds, hundredths);
             timerText.text = "Score: " +currentScore ;
         }
     }
@@ -41,10 +40,10 @@ public class ScoreScript : MonoBehaviour
 
         // Needs an object tagged ScoreSave in the scene; the best score is read back after saving,
         // so it includes this run.
-        GameObject.FindGameObjectWithTag("ScoreSave").GetComponent<ScoreSave>().SetScore(minutes, seconds, milliseconds);
+        GameObject.FindGameObjectWithTag("ScoreSave").GetComponent<ScoreSave>().SetScore(minutes, seconds, hundredths);
         // Same packing as ScoreSave, so the leaderboard score ranks lower as better.
-        int highScore = minutes * 60000 + seconds * 1000 + milliseconds;
-        leaderboardShowcase.SetPlayerScore(highScore);
+        int score = minutes * 60000 + seconds * 1000 + hundredths;
+        leaderboardShowcase.SetPlayerScore(score);
         string bestScore = GameObject.FindGameObjectWithTag("ScoreSave").GetComponent<ScoreSave>().GetScore();
         GameObject.FindGameObjectWithTag("UI").GetComponent<UIScript>().SetScores(bestScore, currentScore);
 
