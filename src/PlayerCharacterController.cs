@@ -61,7 +61,7 @@ public class PlayerCharacterController : MonoBehaviour
     private float jumpBufferCounter;
     private bool isJumpBuffered;
 
-    private float timeToReachMaxVelocity;
+    private float velocityXSmoothing;
 
     private PlayerInput controls;
     private bool canHide;
@@ -111,7 +111,7 @@ public class PlayerCharacterController : MonoBehaviour
                 StartCoroutine(CoyoteTime());
             }
             float targetVelocityX = controls.actions["Move"].ReadValue<Vector2>().x * currentMoveSpeed;
-            float horizontalVelocity = Mathf.SmoothDamp(rb.velocity.x, targetVelocityX, ref timeToReachMaxVelocity, accelerationTime);
+            float horizontalVelocity = Mathf.SmoothDamp(rb.velocity.x, targetVelocityX, ref velocityXSmoothing, accelerationTime);
             rb.velocity = new Vector2(horizontalVelocity, rb.velocity.y);
         }
         else
@@ -119,7 +119,7 @@ public class PlayerCharacterController : MonoBehaviour
             float targetVelocityX = controls.actions["Move"].ReadValue<Vector2>().x * currentMoveSpeed;
             if (Mathf.Abs(targetVelocityX - rb.velocity.x) > 0.1f)
             {
-                float horizontalVelocity = Mathf.SmoothDamp(rb.velocity.x, targetVelocityX, ref timeToReachMaxVelocity, Mathf.Abs(targetVelocityX) > 0 ? accelerationTime : decelerationTime);
+                float horizontalVelocity = Mathf.SmoothDamp(rb.velocity.x, targetVelocityX, ref velocityXSmoothing, Mathf.Abs(targetVelocityX) > 0 ? accelerationTime : decelerationTime);
                 rb.velocity = new Vector2(horizontalVelocity, rb.velocity.y);
             }
             else
