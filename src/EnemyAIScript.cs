@@ -290,8 +290,8 @@ public class EnemyAIScript : MonoBehaviour
 
         for (int i = 1; i <= segmentCount; i++)
         {
-            Vector3 rotation = Quaternion.AngleAxis(-visionAngle * 0.5f + (angleStep * (i - 1)), Vector3.forward) * direction;
-            Vector3 point = eyeTransform.position + rotation * visionRadius;
+            Vector3 rimDirection = Quaternion.AngleAxis(-visionAngle * 0.5f + (angleStep * (i - 1)), Vector3.forward) * direction;
+            Vector3 point = eyeTransform.position + rimDirection * visionRadius;
 
             visionConeRenderer.SetPosition(i, point);
         }
